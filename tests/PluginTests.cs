@@ -104,7 +104,8 @@ public class PluginTests : IDisposable
     [Theory]
     [InlineData(state.CHECKOK, state.WARN, state.WARN)]
     [InlineData(state.WARN, state.CHECKOK, state.WARN)]
-    [InlineData(state.ERROR, state.CHECKOK, state.CHECKOK)]
+    [InlineData(state.ERROR, state.CHECKOK, state.ERROR)]
+    [InlineData(state.CHECKOK, state.ERROR, state.ERROR)]
     public void PluginStateFollowsUpdateRules(state first, state second, state expected)
     {
         dialog.testFinished(4, new TestResult { state = first });

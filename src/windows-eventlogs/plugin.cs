@@ -44,7 +44,7 @@ namespace CatChecker.PluginEventlog
             {
                 this.m_state = state;
             }
-            else if (this.m_state == state.ERROR)
+            else if (state == state.ERROR)
             {
                 this.m_state = state;
             }
