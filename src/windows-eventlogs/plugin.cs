@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using CatChecker.PluginLibrary;
 using CatChecker.UserInterface;
 using CatChecker.UserInterface.Main;
@@ -136,7 +135,6 @@ namespace CatChecker.PluginEventlog
 
         public void setWmiAvailabilityTestdata(TestTierConfigurationEntry testConf, TestResult testResult)
         {
-            Hashtable queryResult = (Hashtable)testResult.resultData;
             EventlogPluginControl myControl = (EventlogPluginControl)this.control;
             try
             {
