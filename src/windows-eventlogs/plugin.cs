@@ -47,7 +47,7 @@ namespace CatChecker.PluginEventlog
             {
                 this.m_state = state;
             }
-            else if ((this.m_state == state.CHECKOK && state == state.WARN))
+            else if (this.m_state == state.CHECKOK && state == state.WARN)
             {
                 this.m_state = state.WARN;
             }
